@@ -12,6 +12,11 @@ public class ButtonMapping
 	/// the keyboard help popup.
 	/// </summary>
 	public string RefName;
+
+	/// <summary>
+	/// The controller group whose inputs this mapping reads when it is the main controller.
+	/// </summary>
+	public InputManager.ButtonMapType Type;
 	
 	[Space]
 	public InputManager.InputType KeyboardInputType;

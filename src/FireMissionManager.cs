@@ -10,7 +10,7 @@ public class FireMissionManager : MonoBehaviour
     //Singleton
     public static FireMissionManager Instance;
 
-    public List<FireGroupHandler> FireGroups = new List<FireGroupHandler>();
+    public List<CargoGroupHandler> FireGroups = new List<CargoGroupHandler>();
 
     //External refs
     public GameObject MissionTimeContainer;
@@ -50,7 +50,7 @@ public class FireMissionManager : MonoBehaviour
     private int LastPromptedMissionId = -1;
 
     //Type properties
-    public FireGroupHandler ActiveFireGroup { get; set; }
+    public CargoGroupHandler ActiveFireGroup { get; set; }
     public int TotalJobsCompleted { get; set; }
     public int TotalJobsFailed { get; set; }
     public bool HasCompletedTutorial { get; set; }
@@ -357,7 +357,7 @@ public class FireMissionManager : MonoBehaviour
         MissionDistanceLabel.text = (TargetDistance < 1000f ? TargetDistance.ToString("F1") : TargetDistance.ToString("F0")) + "m";
         // The limit is 30 s at 0 m, rising to 120 s at 2000 m (Lerp clamps beyond that), plus 10 s
         // per fire. At 1000 m with 3 fires, that is 75 + 30 = 105 s.
-        MissionTotalTime = Mathf.Lerp(30f, 120f, TargetDistance / 2000f) + (ActiveFireGroup.Fires.Count * 10f);
+        MissionTotalTime = Mathf.Lerp(30f, 120f, TargetDistance / 2000f) + (ActiveFireGroup.Cargo.Count * 10f);
 
         SetMissionUIActive(true);
     }

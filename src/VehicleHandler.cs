@@ -49,6 +49,14 @@ public class VehicleHandler : MonoBehaviour {
     // Update is called once per frame
     void Update()
     {
+        // The touch pedals and steering reach the vehicle only while it is driven.
+        bool isDriven = VehicleManager.Instance.GetActiveVehicle().CarScript == this && GameManager.Instance.IsInVehicleMode;
+        if (SelfVehicleController != null)
+        {
+            SelfVehicleController.throttleInput = isDriven ? InputManager.Instance.GetAcceleration(InputManager.MovementType.Movement) : 0;
+            SelfVehicleController.steerInput = isDriven ? InputManager.Instance.GetHorizontalTurn(InputManager.MovementType.Movement) : 0;
+        }
+
         if (GameManager.Instance.ActiveMapID == 0)
         {
             Vector3 vehiclePos = transform.position;
@@ -90,7 +98,7 @@ public class VehicleHandler : MonoBehaviour {
     /// Repeat calls restart the count rather than adding to it. Does nothing when there is no
     /// joint.
     /// </summary>
-    public void MarkUnbreakableTrailer(int FixedUpdates)
+    public void MarkUnbreakableTrailer(int FixedUpdates = 5)
     {
         if(SelfJoint != null)
         {
@@ -146,6 +154,7 @@ public class VehicleHandler : MonoBehaviour {
         {
             // Five physics steps are 0.1 s at Unity's default 0.02 s step.
             MarkUnbreakableTrailer(5);
+            VehicleManager.Instance.PlayerCollisionRegistered();
         }
     }
 

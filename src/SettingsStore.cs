@@ -1,0 +1,19 @@
+using System;
+
+/// <summary>
+/// The player's saved settings. SaveDataManager keeps them encrypted in PlayerPrefs.
+/// </summary>
+[Serializable]
+public class SettingsStore
+{
+    public bool SoundOn;
+    public bool MusicOn;
+    public GameManager.ControlMethods ControlMethod;
+
+    public SettingsStore(bool soundOn, bool musicOn, GameManager.ControlMethods controlMethod)
+    {
+        SoundOn = soundOn;
+        MusicOn = musicOn;
+        ControlMethod = controlMethod;
+    }
+}
