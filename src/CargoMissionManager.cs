@@ -615,6 +615,7 @@ public class CargoMissionManager : MonoBehaviour
 		HideTutorials();
 		
 		MissionFailsInRow = 0;
+		WasLastMissionDenied = false;
 
 		// LastPromptedMissionId must be a valid index into FireGroups here, which holds only after
 		// a successful PromptMission.
@@ -653,6 +654,7 @@ public class CargoMissionManager : MonoBehaviour
 		HideTutorials();
 		JobState = -1;
 		IsInMission = false;
+		WasLastMissionDenied = true;
 		
 		TimeSinceLastMissionPrompt = 0;
 		SetMissionUIActive(false);

@@ -28,6 +28,11 @@ public class SaveDataManager : MonoBehaviour
 	void Awake()
 	{
 		Instance = Instance == null ? this : Instance;
+		// Before the other managers read their saved values.
+		if (ClearSaveData)
+		{
+			DeleteSaveData();
+		}
 	}
 
     public void Start()

@@ -1,5 +1,5 @@
-// Stand-in for EVP's VehicleDamage (vehicle physics): no damage is modelled, so Repair only reports it.
-using System;
+// Stand-in for EVP's VehicleDamage (vehicle physics): no damage is modelled, so there is
+// nothing for Repair to mend.
 using UnityEngine;
 
 namespace EVP
@@ -8,7 +8,6 @@ namespace EVP
     {
         public void Repair()
         {
-            Console.WriteLine("Vehicle repaired: " + name);
         }
     }
 }

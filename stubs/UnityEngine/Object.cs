@@ -97,12 +97,13 @@ namespace UnityEngine
             destroyed = true;
         }
 
+        /// <summary>The live objects of that type; those that Destroy marked this frame are left out.</summary>
         public static T[] FindObjectsOfType<T>() where T : Object
         {
             var found = new List<T>();
             foreach (Component component in PlayerLoop.components)
             {
-                if (component is T match && !component.destroyed && component.gameObject.activeInHierarchy)
+                if (component is T match && !component.destroyed && !component.pendingDestroy && !component.gameObject.pendingDestroy && component.gameObject.activeInHierarchy)
                 {
                     found.Add(match);
                 }
