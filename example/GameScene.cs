@@ -335,9 +335,10 @@ public sealed class GameScene
     void BuildWorldProps()
     {
         var props = Make("Props", world.Find("Map1"));
-        var unfreeze = props.AddComponent<UnfreezeManager>();
         var barrel = Make("Barrel", props.transform, BarrelPosition);
         var cone = Make("Cone", props.transform, new Vector3(6, 20.5f, -12));
+        var unfreeze = props.AddComponent<UnfreezeManager>();
+        unfreeze.UnfreezeRigidbodies = new UnfreezeOnCollision[2];
         foreach (var prop in new[] { barrel, cone })
         {
             var body = prop.AddComponent<Rigidbody>();
@@ -346,11 +347,10 @@ public sealed class GameScene
             body.drag = 2;
             Box(prop, Vector3.one);
             prop.AddComponent<Renderer>();
-            prop.AddComponent<UnfreezeOnCollision>();
+            // The list is saved with the scene, as PopulateList leaves it in the editor.
+            unfreeze.UnfreezeRigidbodies[prop == barrel ? 0 : 1] = prop.AddComponent<UnfreezeOnCollision>();
         }
-        // The list is saved with the scene, as PopulateList leaves it in the editor.
-        unfreeze.PopulateList();
-        Barrel = barrel.GetComponent<UnfreezeOnCollision>();
+        Barrel = unfreeze.UnfreezeRigidbodies[0];
 
         ParkedCar = Make("Parked Car", world, new Vector3(0, GroundHeight + 0.75f, ParkedCarZ));
         ParkedCar.tag = "AI";

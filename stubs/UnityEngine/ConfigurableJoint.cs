@@ -10,7 +10,24 @@ namespace UnityEngine
         internal Vector3 heldPosition;
         internal Quaternion heldRotation;
 
-        public Rigidbody connectedBody { get => m_ConnectedBody; set => m_ConnectedBody = value; }
+        public Rigidbody connectedBody
+        {
+            get => m_ConnectedBody;
+            set
+            {
+                m_ConnectedBody = value;
+                Join();
+            }
+        }
+
+        /// <summary>Takes the connected body's pose, relative to this one, as the pose to hold.</summary>
+        internal void Join()
+        {
+            heldBody = m_ConnectedBody;
+            if (m_ConnectedBody == null) return;
+            heldPosition = Quaternion.Inverse(transform.rotation) * (m_ConnectedBody.transform.position - transform.position);
+            heldRotation = Quaternion.Inverse(transform.rotation) * m_ConnectedBody.transform.rotation;
+        }
         public Vector3 anchor;
         public Vector3 axis = Vector3.right;
         public bool autoConfigureConnectedAnchor = true;

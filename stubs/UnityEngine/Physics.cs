@@ -159,12 +159,7 @@ namespace UnityEngine
             Rigidbody held = joint.connectedBody;
             if (held == null) return;
             Transform owner = joint.transform;
-            if (!ReferenceEquals(joint.heldBody, held))
-            {
-                joint.heldBody = held;
-                joint.heldPosition = Quaternion.Inverse(owner.rotation) * (held.transform.position - owner.position);
-                joint.heldRotation = Quaternion.Inverse(owner.rotation) * held.transform.rotation;
-            }
+            if (!ReferenceEquals(joint.heldBody, held)) joint.Join();
             held.transform.position = owner.position + owner.rotation * joint.heldPosition;
             held.transform.rotation = owner.rotation * joint.heldRotation;
             Rigidbody ownerBody = joint.GetComponent<Rigidbody>();
