@@ -37,7 +37,7 @@ public class RuleTests : GameTest
         var save = SaveDataManager.Instance;
         var store = new AnalyticsStore { TotalJobsCompleted = 3, TotalJobsFailed = 2, LastSelectedVehicleID = 1, HasSelectedControls = true };
         string encrypted = save.EncryptData(store);
-        Assert.Contains("%", encrypted);
+        Assert.ThrowsAny<System.FormatException>(() => System.Convert.FromBase64String(WWW.UnEscapeURL(encrypted)));
         var back = (AnalyticsStore)save.DecryptString(encrypted, null);
         Assert.Equal(new[] { 3, 2, 1 }, new[] { back.TotalJobsCompleted, back.TotalJobsFailed, back.LastSelectedVehicleID });
         Assert.True(back.HasSelectedControls);
