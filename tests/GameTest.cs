@@ -76,15 +76,26 @@ public abstract class GameTest : IDisposable
         return Jobs.IndexOf(Missions.ActiveFireGroup);
     }
 
-    /// <summary>Drives to the job's trailer, loads its crate with the forklift and hitches the trailer.</summary>
-    protected void PickUp(int job)
+    /// <summary>From the spawn to the job's trailer link.</summary>
+    protected void DriveToTrailer(int job)
     {
         Hold("Accelerator", GameScene.TrailerLinkZ[job] / GameScene.TruckSpeed);
+    }
+
+    /// <summary>At the trailer: loads its crate with the forklift, after which the truck hitches the trailer.</summary>
+    protected void LoadWithForklift()
+    {
         Do("wait 0.2", "click ToggleForklift");
         Hold("Accelerator", 1);
         Do("click raiseLowerForklift", "wait 2");
         Hold("Accelerator", 1);
         Do("click raiseLowerForklift", "wait 2");
+    }
+
+    protected void PickUp(int job)
+    {
+        DriveToTrailer(job);
+        LoadWithForklift();
     }
 
     /// <summary>The in-game messages shown, in turn, over that many seconds.</summary>

@@ -202,11 +202,7 @@ public class JobTests : GameTest
         Assert.Equal("连接拖车", Label("Brief"));
         Assert.NotNull(Button(ButtonHandler.ButtonType.ToggleForklift));
 
-        Do("click ToggleForklift");
-        Hold("Accelerator", 1);
-        Do("click raiseLowerForklift", "wait 2");
-        Hold("Accelerator", 1);
-        Do("click raiseLowerForklift", "wait 2");
+        LoadWithForklift();
         Assert.Equal("按照GPS箭头到达下车点！", Label("Brief"));
 
         Hold("Accelerator", (GameScene.DropOffZ[job] - GameScene.TrailerLinkZ[job] - 10) / GameScene.TruckSpeed);
@@ -228,7 +224,7 @@ public class JobTests : GameTest
     {
         Drive();
         int job = TakeJob();
-        Hold("Accelerator", GameScene.TrailerLinkZ[job] / GameScene.TruckSpeed);
+        DriveToTrailer(job);
         Do("wait 0.2", "click ToggleForklift", "wait 0.1");
         Assert.Equal(4, Vehicles.ActiveVehicleId);
         Assert.True(Vehicles.Vehicles[0].SelfRigidbody.isKinematic);
@@ -385,7 +381,7 @@ public class JobTests : GameTest
     {
         Drive();
         int job = TakeJob();
-        Hold("Accelerator", GameScene.TrailerLinkZ[job] / GameScene.TruckSpeed);
+        DriveToTrailer(job);
         Do("click ExitVehicle", "drag -360 0", "wait 0.1");
         Assert.Equal("把水管对准火，把水打开！", Label("Brief"));
         Do("click ToggleHose", "wait 0.1");
