@@ -200,6 +200,7 @@ public class JobTests : GameTest
         Hold("Accelerator", 0.5f);
         Do("wait 0.1");
         Assert.Equal("连接拖车", Label("Brief"));
+        Assert.NotNull(Label("Tutorial 1"));
         Assert.NotNull(Button(ButtonHandler.ButtonType.ToggleForklift));
 
         LoadWithForklift();
@@ -215,8 +216,7 @@ public class JobTests : GameTest
         Assert.Contains("Close Job Panel", Host.Show());
         Do("click Close Job Panel");
         Assert.False(Missions.panl.activeSelf);
-        Do("wait 6");
-        Assert.Null(Label("Tutorial 3"));
+        Assert.True(Missions.HasCompletedTutorial);
     }
 
     [Fact]
@@ -363,7 +363,9 @@ public class JobTests : GameTest
         Do("click ToggleHose");
         Assert.True(player.HoseWater.isPlaying);
         Assert.Equal(1, Button(ButtonHandler.ButtonType.ToggleHose).GetComponent<UIWidget>().alpha);
-        Do("click ToggleHose", "click ToggleHose");
+        Do("click ToggleHose");
+        Assert.Equal(0.75f, Button(ButtonHandler.ButtonType.ToggleHose).GetComponent<UIWidget>().alpha);
+        Do("click ToggleHose");
         Hold("MoveForward", 10);
         Assert.Equal("30m", Label("Hose Length"));
         Assert.Equal(30, Vector3.Distance(player.transform.position, Truck.HoseConnectionPoint.position), 2);
