@@ -20,8 +20,6 @@ namespace UnityEngine
             }
         }
 
-        public bool isActiveAndEnabled => live;
-
         /// <summary>Awake once, then OnEnable when enabled.</summary>
         internal void WakeUp()
         {

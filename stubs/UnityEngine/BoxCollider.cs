@@ -14,10 +14,13 @@ namespace UnityEngine
             min = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue);
             max = -min;
             Vector3 half = m_Size * 0.5f;
+            Vector3 position = transform.position;
+            Quaternion rotation = transform.rotation;
+            Vector3 scale = transform.lossyScale;
             for (int corner = 0; corner < 8; corner++)
             {
                 Vector3 local = m_Center + new Vector3((corner & 1) == 0 ? -half.x : half.x, (corner & 2) == 0 ? -half.y : half.y, (corner & 4) == 0 ? -half.z : half.z);
-                Vector3 world = transform.TransformPoint(local);
+                Vector3 world = position + rotation * Vector3.Scale(scale, local);
                 min = Vector3.Min(min, world);
                 max = Vector3.Max(max, world);
             }

@@ -31,9 +31,7 @@ namespace UnityEngine
         public Vector3 anchor;
         public Vector3 axis = Vector3.right;
         public bool autoConfigureConnectedAnchor = true;
-        public Vector3 connectedAnchor;
         public float breakForce = float.PositiveInfinity;
-        public float breakTorque = float.PositiveInfinity;
         public bool enableCollision;
         public bool enablePreprocessing = true;
         public float connectedMassScale = 1;
@@ -48,6 +46,5 @@ namespace UnityEngine
         public SoftJointLimit lowAngularXLimit;
         public SoftJointLimit highAngularXLimit;
         public SoftJointLimit angularYLimit;
-        public SoftJointLimit angularZLimit;
     }
 }

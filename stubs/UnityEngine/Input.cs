@@ -8,7 +8,6 @@ namespace UnityEngine
     {
         static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> pressedThisFrame = new HashSet<KeyCode>();
-        static readonly HashSet<KeyCode> releasedThisFrame = new HashSet<KeyCode>();
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
         static string[] joystickNames = new string[0];
 
@@ -16,10 +15,7 @@ namespace UnityEngine
 
         public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => pressedThisFrame.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => releasedThisFrame.Contains(key);
-        public static bool anyKey => held.Count > 0;
         public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out float value) ? value : 0;
-        public static float GetAxisRaw(string axisName) => GetAxis(axisName);
         public static string[] GetJoystickNames() => (string[])joystickNames.Clone();
 
         /// <summary>Host: a key or pad button goes down.</summary>
@@ -31,7 +27,7 @@ namespace UnityEngine
         /// <summary>Host: a key or pad button comes up.</summary>
         public static void Release(KeyCode key)
         {
-            if (held.Remove(key)) releasedThisFrame.Add(key);
+            held.Remove(key);
         }
 
         /// <summary>Host: a pad axis moves.</summary>
@@ -46,7 +42,6 @@ namespace UnityEngine
         internal static void EndFrame()
         {
             pressedThisFrame.Clear();
-            releasedThisFrame.Clear();
         }
 
         internal static void Reset()

@@ -1,6 +1,5 @@
 // Stand-in for Unity's LayerMask: layer names to numbers. Default is 0; the other names that
 // the scripts use have fixed numbers; an unknown name gives -1.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -14,20 +13,9 @@ namespace UnityEngine
             { "missionArea", 12 }, { "Road", 13 }, { "Terrain", 14 },
         };
 
-        public int value;
-
         public static int NameToLayer(string layerName)
         {
             return layerName != null && layers.TryGetValue(layerName, out int layer) ? layer : -1;
-        }
-
-        public static string LayerToName(int layer)
-        {
-            foreach (KeyValuePair<string, int> pair in layers)
-            {
-                if (pair.Value == layer) return pair.Key;
-            }
-            return "";
         }
     }
 }

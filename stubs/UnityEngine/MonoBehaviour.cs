@@ -86,11 +86,6 @@ namespace UnityEngine
             PlayerLoop.invokes.RemoveAll(i => i.target == (object)this && i.method == methodName);
         }
 
-        public bool IsInvoking(string methodName)
-        {
-            return PlayerLoop.invokes.Exists(i => i.target == (object)this && i.method == methodName);
-        }
-
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             var coroutine = new Coroutine { owner = this, routine = routine };
@@ -98,15 +93,5 @@ namespace UnityEngine
             if (!coroutine.done) PlayerLoop.coroutines.Add(coroutine);
             return coroutine;
         }
-
-        public void StopAllCoroutines()
-        {
-            foreach (Coroutine coroutine in PlayerLoop.coroutines)
-            {
-                if (coroutine.owner == this) coroutine.done = true;
-            }
-        }
-
-        public static void print(object message) => Debug.Log(message);
     }
 }

@@ -80,12 +80,6 @@ namespace UnityEngine
             PlayerLoop.pendingDestroys.Add(obj);
         }
 
-        public static void Destroy(Object obj, float delay)
-        {
-            if (delay <= 0) Destroy(obj);
-            else PlayerLoop.delayedDestroys.Add(new KeyValuePair<float, Object>(Time.time + delay, obj));
-        }
-
         public static void DestroyImmediate(Object obj)
         {
             if (obj == null) return;
@@ -109,12 +103,6 @@ namespace UnityEngine
                 }
             }
             return found.ToArray();
-        }
-
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            T[] all = FindObjectsOfType<T>();
-            return all.Length > 0 ? all[0] : null;
         }
     }
 }

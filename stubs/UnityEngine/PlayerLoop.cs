@@ -22,7 +22,6 @@ namespace UnityEngine
         internal static readonly List<PendingInvoke> invokes = new List<PendingInvoke>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly List<Object> pendingDestroys = new List<Object>();
-        internal static readonly List<KeyValuePair<float, Object>> delayedDestroys = new List<KeyValuePair<float, Object>>();
         internal static readonly List<Exception> exceptions = new List<Exception>();
         static readonly List<MonoBehaviour> pendingStarts = new List<MonoBehaviour>();
         static long nextId;
@@ -157,10 +156,6 @@ namespace UnityEngine
 
         static void EndOfFrame()
         {
-            for (int i = delayedDestroys.Count - 1; i >= 0; i--)
-            {
-                if (delayedDestroys[i].Key <= Time.time) { pendingDestroys.Add(delayedDestroys[i].Value); delayedDestroys.RemoveAt(i); }
-            }
             while (pendingDestroys.Count > 0)
             {
                 Object[] batch = pendingDestroys.ToArray();
@@ -190,7 +185,6 @@ namespace UnityEngine
             invokes.Clear();
             coroutines.Clear();
             pendingDestroys.Clear();
-            delayedDestroys.Clear();
             pendingStarts.Clear();
             exceptions.Clear();
             fixedClock = 0;

@@ -16,7 +16,5 @@ namespace UnityEngine
         {
             return minInclusive + (float)source.NextDouble() * (maxInclusive - minInclusive);
         }
-
-        public static float value => (float)source.NextDouble();
     }
 }

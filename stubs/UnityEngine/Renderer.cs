@@ -8,6 +8,5 @@ namespace UnityEngine
         internal bool visible;
 
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
-        public bool isVisible => visible;
     }
 }

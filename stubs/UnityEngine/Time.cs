@@ -14,7 +14,6 @@ namespace UnityEngine
         public static float smoothDeltaTime => frameDelta * timeScale;
         public static float time { get; internal set; }
         public static float unscaledTime { get; internal set; }
-        public static float realtimeSinceStartup => unscaledTime;
         public static int frameCount { get; internal set; }
 
         internal static void Reset()

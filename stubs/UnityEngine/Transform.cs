@@ -20,16 +20,6 @@ namespace UnityEngine
 
         public Transform parent { get => parentNode; set => SetParent(value, true); }
 
-        public Transform root
-        {
-            get
-            {
-                Transform node = this;
-                while (!ReferenceEquals(node.parentNode, null)) node = node.parentNode;
-                return node;
-            }
-        }
-
         public void SetParent(Transform newParent) => SetParent(newParent, true);
 
         public void SetParent(Transform newParent, bool worldPositionStays)
@@ -94,11 +84,6 @@ namespace UnityEngine
             Vector3 scale = lossyScale;
             return new Vector3(Divide(local.x, scale.x), Divide(local.y, scale.y), Divide(local.z, scale.z));
         }
-
-        public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
-        public Vector3 InverseTransformDirection(Vector3 direction) => Quaternion.Inverse(rotation) * direction;
-
-        public void Translate(Vector3 translation) => position += rotation * translation;
 
         public void Rotate(Vector3 eulers) => localRotation = m_LocalRotation * Quaternion.Euler(eulers);
         public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
