@@ -21,12 +21,11 @@ public sealed class GameScene
     public const float ParkedCarZ = -30;
     public static readonly Vector3 BarrelPosition = new Vector3(-2.5f, 20.5f, 5);
 
-    public GameObject Root { get; private set; }
     public GameObject CameraPanel { get; private set; }
-    public GameObject ParkedCar { get; private set; }
     public UnfreezeOnCollision Barrel { get; private set; }
     public List<CargoGroupHandler> Jobs { get; } = new List<CargoGroupHandler>();
 
+    GameObject Root;
     Transform world;
     Transform prefabs;
     GameObject cargoPrefab;
@@ -352,9 +351,9 @@ public sealed class GameScene
         }
         Barrel = unfreeze.UnfreezeRigidbodies[0];
 
-        ParkedCar = Make("Parked Car", world, new Vector3(0, GroundHeight + 0.75f, ParkedCarZ));
-        ParkedCar.tag = "AI";
-        Box(ParkedCar, new Vector3(2, 1.5f, 4));
+        var parkedCar = Make("Parked Car", world, new Vector3(0, GroundHeight + 0.75f, ParkedCarZ));
+        parkedCar.tag = "AI";
+        Box(parkedCar, new Vector3(2, 1.5f, 4));
 
         var lake = Make("Lake", world, new Vector3(-18, GroundHeight, 0));
         lake.layer = LayerMask.NameToLayer("Water");
