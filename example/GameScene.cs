@@ -106,9 +106,8 @@ public sealed class GameScene
         var messages = managers.AddComponent<IngameMessageManager>();
         var labels = managers.AddComponent<IngameLabelManager>();
         var fuel = managers.AddComponent<FuelManager>();
-        fuel.FuelPerMile = 0.5f;
         managers.AddComponent<RefuelingButton>();
-        managers.AddComponent<RopeHandler>().MaxRopeDistance = 30;
+        managers.AddComponent<RopeHandler>();
         var sensitivity = managers.AddComponent<SensitivityBarHandler>();
         managers.AddComponent<AccelerometerManager>();
         managers.AddComponent<ADManager>();
@@ -269,7 +268,6 @@ public sealed class GameScene
                 HoseConnectionPoint = Make("Hose Connection", container.transform, new Vector3(-1.1f, 1, -1)).transform,
                 ExitTransform = Make("Exit", container.transform, new Vector3(-2.5f, 0, 0)).transform,
                 linkTransform = Make("Link", container.transform, new Vector3(0, hitchHeights[id], -1.9f)).transform,
-                WaterCapacity = 1,
                 MilageNeededToUse = id == 1 ? 0.1f : 0,
                 JobsNeededToUse = id == 2 ? 1 : 0,
                 ProNeededToUse = id == 3,

@@ -98,6 +98,7 @@ public class CameraManager : MonoBehaviour
 
         if (PlayerPrefs.HasKey("CameraAngle"))
         {
+            CameraAngle = PlayerPrefs.GetInt("CameraAngle");
         }
     }
     #endregion
@@ -703,7 +704,7 @@ public class CameraManager : MonoBehaviour
                 break;
         }
 
-        // The stored value is only checked with HasKey on Start and is never read back.
+        // Start reads the stored value back.
         PlayerPrefs.SetInt("CameraAngle", CameraAngle);
     }
 

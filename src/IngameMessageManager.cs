@@ -3,7 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// Shows short messages over the game, one at a time. A message that does not interrupt waits
-/// until the ones before it have had their time.
+/// until the ones before it have had their time. One that interrupts shows at once, and the
+/// message it cuts short, unless that one interrupted too, is shown again after it.
 /// </summary>
 public class IngameMessageManager : MonoBehaviour
 {
@@ -16,9 +17,10 @@ public class IngameMessageManager : MonoBehaviour
         public string Text;
         public float Duration;
         public float Fade;
+        public bool Interrupt;
     }
 
-    private readonly Queue<Message> WaitingMessages = new Queue<Message>();
+    private readonly List<Message> WaitingMessages = new List<Message>();
     private Message ActiveMessage;
     private float TimeShown;
 
@@ -30,14 +32,18 @@ public class IngameMessageManager : MonoBehaviour
 
     public void ShowMessage(string Text, float Duration = 3f, float Fade = 0.25f, bool Interrupt = false)
     {
-        var message = new Message { Text = Text, Duration = Duration, Fade = Fade };
+        var message = new Message { Text = Text, Duration = Duration, Fade = Fade, Interrupt = Interrupt };
         if (Interrupt || ActiveMessage == null)
         {
+            if (ActiveMessage != null && !ActiveMessage.Interrupt)
+            {
+                WaitingMessages.Insert(0, ActiveMessage);
+            }
             Show(message);
         }
         else
         {
-            WaitingMessages.Enqueue(message);
+            WaitingMessages.Add(message);
         }
     }
 
@@ -63,7 +69,8 @@ public class IngameMessageManager : MonoBehaviour
         {
             if (WaitingMessages.Count > 0)
             {
-                Show(WaitingMessages.Dequeue());
+                Show(WaitingMessages[0]);
+                WaitingMessages.RemoveAt(0);
             }
             else
             {

@@ -139,12 +139,36 @@ public class InputManager : MonoBehaviour
         string[] axes;
         switch (Group)
         {
-            case ButtonMapType.Keyboard: type = Action.KeyboardInputType; keys = Action.KeyboardKeyName; axes = Action.KeyboardAxisName; break;
-            case ButtonMapType.Xbox: type = Action.XboxInputType; keys = Action.XboxKeyName; axes = Action.XboxAxisName; break;
-            case ButtonMapType.Sony: type = Action.SonyInputType; keys = Action.SonyKeyName; axes = Action.SonyAxisName; break;
-            case ButtonMapType.Sony_DS3: type = Action.Sony_DS3InputType; keys = Action.Sony_DS3KeyName; axes = Action.Sony_DS3AxisName; break;
-            case ButtonMapType.Amazon: type = Action.AmazonInputType; keys = Action.AmazonKeyName; axes = Action.AmazonAxisName; break;
-            default: type = Action.DefaultInputType; keys = Action.DefaultKeyName; axes = Action.DefaultAxisName; break;
+            case ButtonMapType.Keyboard:
+                type = Action.KeyboardInputType;
+                keys = Action.KeyboardKeyName;
+                axes = Action.KeyboardAxisName;
+                break;
+            case ButtonMapType.Xbox:
+                type = Action.XboxInputType;
+                keys = Action.XboxKeyName;
+                axes = Action.XboxAxisName;
+                break;
+            case ButtonMapType.Sony:
+                type = Action.SonyInputType;
+                keys = Action.SonyKeyName;
+                axes = Action.SonyAxisName;
+                break;
+            case ButtonMapType.Sony_DS3:
+                type = Action.Sony_DS3InputType;
+                keys = Action.Sony_DS3KeyName;
+                axes = Action.Sony_DS3AxisName;
+                break;
+            case ButtonMapType.Amazon:
+                type = Action.AmazonInputType;
+                keys = Action.AmazonKeyName;
+                axes = Action.AmazonAxisName;
+                break;
+            default:
+                type = Action.DefaultInputType;
+                keys = Action.DefaultKeyName;
+                axes = Action.DefaultAxisName;
+                break;
         }
 
         if (type == InputType.Key)
@@ -223,8 +247,9 @@ public class InputManager : MonoBehaviour
         float value = 0;
         if (Type != MovementType.Rotation)
         {
-            // In tilt mode the vehicle steers by the device's tilt instead of the touch buttons.
-            bool isTilt = GameManager.Instance.ControlMethod == GameManager.ControlMethods.Tilt && GameManager.Instance.IsInVehicleMode;
+            // In tilt mode the vehicle steers by the device's tilt instead of the touch buttons; the
+            // menus' sensitivity bar (Both) does not move with the tilt.
+            bool isTilt = Type == MovementType.Movement && GameManager.Instance.ControlMethod == GameManager.ControlMethods.Tilt && GameManager.Instance.IsInVehicleMode;
             value += (isTilt ? AccelerometerManager.Instance.GetSteering() : GetTouchAxis("Horizontal_TouchInput")) + GetControllerInputValue("horizontal");
         }
         if (Type != MovementType.Movement)
@@ -242,9 +267,15 @@ public class InputManager : MonoBehaviour
         return MenuNavigation;
     }
 
+    /// <summary>
+    /// True on the frame the confirm input is pressed, for the first reader only: the screen or
+    /// popup that the press opens does not read it again.
+    /// </summary>
     public bool GetMenuConfirm()
     {
-        return MenuConfirm;
+        bool confirm = MenuConfirm;
+        MenuConfirm = false;
+        return confirm;
     }
 
     public void ShowKeyboardControlHelpPopup()

@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// The hose that ties the player on foot to the active vehicle's hose connection point. The
-/// player is held within MaxRopeDistance of it.
+/// player is held within MaxRopeDistance of it along the ground, at the player's own height.
 /// </summary>
 public class RopeHandler : MonoBehaviour
 {
@@ -28,10 +28,12 @@ public class RopeHandler : MonoBehaviour
         Transform connection = VehicleManager.Instance.GetActiveVehicle().HoseConnectionPoint;
         Transform player = GameManager.Instance.Player.transform;
         Vector3 offset = player.position - connection.position;
+        offset.y = 0;
 
         if (offset.magnitude > MaxRopeDistance)
         {
-            player.position = connection.position + offset.normalized * MaxRopeDistance;
+            Vector3 held = connection.position + offset.normalized * MaxRopeDistance;
+            player.position = new Vector3(held.x, player.position.y, held.z);
         }
 
         CurRopeDistance = Mathf.Min(offset.magnitude, MaxRopeDistance);

@@ -10,10 +10,10 @@ public class SettingsStore
     public bool MusicOn;
     public GameManager.ControlMethods ControlMethod;
 
-    public SettingsStore(bool soundOn, bool musicOn, GameManager.ControlMethods controlMethod)
+    public SettingsStore(bool SoundOn, bool MusicOn, GameManager.ControlMethods ControlMethod)
     {
-        SoundOn = soundOn;
-        MusicOn = musicOn;
-        ControlMethod = controlMethod;
+        this.SoundOn = SoundOn;
+        this.MusicOn = MusicOn;
+        this.ControlMethod = ControlMethod;
     }
 }

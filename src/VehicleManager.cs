@@ -260,7 +260,8 @@ public class VehicleManager : MonoBehaviour
                 // update speed.
                 if (GameManager.Instance.IsInVehicleMode)
                 {
-                    var maxSpeed = playVeh.CarScript.GetMaxSpeed();
+                    // GetSpeed is in mph; the max speed is in m/s.
+                    var maxSpeed = playVeh.CarScript.GetMaxSpeed() * 2.23694f;
 
                     UpdateSpeedLabel(Mathf.Abs(speed).ToString("F0"));
                     UpdateSpeedBar(speed, maxSpeed);

@@ -102,6 +102,9 @@ public class JobTests : GameTest
         Assert.Equal("0.07mi", Label("Total Distance"));
         Do("press LeftTurn", "wait 0.5", "release LeftTurn", "release Accelerator", "wait 0.1");
         Assert.True(TruckPosition.x < -1, "the left button steers left");
+        Do("press Break", "wait 0.5");
+        Assert.Equal(0.6f, Vehicles.IngameSpeedometerInnerBar.rightAnchor.relative, 2);
+        Do("release Break");
         Assert.True(FuelManager.Instance.Fuel < 1);
 
         Do("press Accelerator", "wait 165");
@@ -155,7 +158,11 @@ public class JobTests : GameTest
         Do("click NextCameraAngle", "wait 0.2");
         Assert.Equal(0.01f, CameraManager.Instance.MainCamera.nearClipPlane);
         Assert.Equal(Truck.Camera1stPersonTransform.position, CameraManager.Instance.MainCamera.transform.position);
-        Do("click NextCameraAngle", "click NextCameraAngle", "click NextCameraAngle", "click NextCameraAngle");
+        Restart();
+        Drive();
+        Do("click NextCameraAngle");
+        Assert.Equal("侧视视角", Label("Message"));
+        Do("click NextCameraAngle", "click NextCameraAngle", "click NextCameraAngle");
 
         Do("drag 0 -90");
         Assert.Equal(3, CameraManager.Instance.ManualHeightChange, 3);
@@ -368,7 +375,9 @@ public class JobTests : GameTest
         Do("click ToggleHose");
         Hold("MoveForward", 10);
         Assert.Equal("30m", Label("Hose Length"));
-        Assert.Equal(30, Vector3.Distance(player.transform.position, Truck.HoseConnectionPoint.position), 2);
+        Vector3 reach = player.transform.position - Truck.HoseConnectionPoint.position;
+        Assert.Equal(30, new Vector3(reach.x, 0, reach.z).magnitude, 2);
+        Assert.Equal(GameScene.GroundHeight, player.transform.position.y, 2);
 
         Do("wait 22");
         Assert.Equal(Screen.OutOfWater, Top);
@@ -414,9 +423,15 @@ public class JobTests : GameTest
         Assert.Equal(highlighted, Button(ButtonHandler.ButtonType.GoLevelSelect).GetComponent<UISprite>().color);
         Do("key JoystickButton0", "wait 0.1", "keyup JoystickButton0");
         Assert.Equal(Screen.LevelSelect, Top);
+        Do("axis dpad_vertical -1", "wait 0.1", "axis dpad_vertical 0", "key JoystickButton0", "wait 0.1", "keyup JoystickButton0");
+        Assert.Equal(Screen.Menu, Top);
+        Do("wait 0.1", "key JoystickButton0", "wait 0.1", "keyup JoystickButton0");
+        Assert.Equal(Screen.LevelSelect, Top);
 
-        Do("wait 0.1", "key JoystickButton0", "wait 0.1", "keyup JoystickButton0", "click SelectJoystickControls", "click PauseGame");
-        Do("axis dpad_vertical 1", "wait 0.1", "axis dpad_vertical 0", "axis left_analog_horizontal -1", "wait 0.5");
+        Do("wait 0.1", "key JoystickButton0", "wait 0.1", "keyup JoystickButton0", "click SelectTiltControls", "click PauseGame");
+        Do("axis dpad_vertical 1", "wait 0.1", "axis dpad_vertical 0", "tilt 0.2", "wait 0.5");
+        Assert.Equal(0.5f, SensitivityBarHandler.Instance.Sensitivity, 2);
+        Do("axis left_analog_horizontal -1", "wait 0.5");
         Assert.Equal(0.25f, SensitivityBarHandler.Instance.Sensitivity, 2);
         Assert.Equal(0.25f, SensitivityBarHandler.Instance.ProgressBarInner.rightAnchor.relative, 2);
     }

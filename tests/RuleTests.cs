@@ -70,17 +70,15 @@ public class RuleTests : GameTest
     public void The_time_allowance_grows_with_distance_cargo_and_forklift_and_shows_as_minutes_and_seconds()
     {
         Drive();
-        int job = TakeJob();
-        float distance = Mathf.Sqrt(9 + GameScene.TrailerLinkZ[job] * GameScene.TrailerLinkZ[job]);
-        float allowance = Mathf.Lerp(60, 120, distance / 2000) + 10;
-        Assert.Equal(allowance, Missions.MissionTotalTime, 2);
+        Assert.Equal(0, TakeJob());
+        // 100.04 m to job 1's link: 60 s + 60 s x 100.04 / 2000 = 63.00 s, and 10 s for its crate.
+        Assert.Equal(73.00, Missions.MissionTotalTime, 2);
         Do("wait 0.1");
-        float left = allowance - Missions.TimeInMission;
-        Assert.Equal(string.Format("{0:00}:{1:00}", Mathf.FloorToInt(left / 60), Mathf.FloorToInt(left % 60)), Label("Time Remaining"));
+        Assert.Equal("01:12", Label("Time Remaining"));
 
-        PickUp(job);
-        float delivery = GameScene.DropOffZ[job] - TruckPosition.z;
-        Assert.Equal(allowance + 120 + Mathf.Lerp(30, 120, delivery / 2000), Missions.MissionTotalTime, 0);
+        PickUp(0);
+        // 200 m on to the drop-off: 30 s + 90 s x 200 / 2000 = 39 s, and 120 s for the forklift.
+        Assert.Equal(73.00 + 39 + 120, Missions.MissionTotalTime, 2);
     }
 
     [Fact]
@@ -88,11 +86,12 @@ public class RuleTests : GameTest
     {
         Drive();
         TakeJob();
-        Do("wait 74");
+        Do("wait 72");
+        Assert.Equal(new[] { "拖车分离！", "任务失败了！\n你没时间了！" }, Messages(8));
         Assert.Contains("Mission Failed, Reason: 你没时间了！", Printed);
         Assert.False(Missions.IsInMission);
 
-        Do("wait 45", "click AcceptMission");
+        Do("wait 39", "click AcceptMission");
         int job = Jobs.IndexOf(Missions.ActiveFireGroup);
         PickUp(job);
         Hold("Accelerator", 3.2f);
