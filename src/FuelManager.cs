@@ -70,15 +70,9 @@ public class FuelManager : MonoBehaviour
 
     private void UpdateBars()
     {
-        if (FuelInnerBar != null)
-        {
-            FuelInnerBar.rightAnchor.Set(Fuel, 0);
-            FuelInnerBar.ResetAndUpdateAnchors();
-        }
-        if (WaterInnerBar != null)
-        {
-            WaterInnerBar.rightAnchor.Set(Water, 0);
-            WaterInnerBar.ResetAndUpdateAnchors();
-        }
+        FuelInnerBar.rightAnchor.Set(Fuel, 0);
+        FuelInnerBar.ResetAndUpdateAnchors();
+        WaterInnerBar.rightAnchor.Set(Water, 0);
+        WaterInnerBar.ResetAndUpdateAnchors();
     }
 }

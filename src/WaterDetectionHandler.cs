@@ -5,7 +5,10 @@ using UnityEngine;
 /// </summary>
 public class WaterDetectionHandler : MonoBehaviour
 {
-    public bool IsInWater { get; private set; }
+    public bool IsInWater
+    {
+        get { return WaterContacts > 0; }
+    }
 
     private int WaterLayer;
     private int WaterContacts;
@@ -20,7 +23,6 @@ public class WaterDetectionHandler : MonoBehaviour
         if (Other.gameObject.layer == WaterLayer)
         {
             WaterContacts++;
-            IsInWater = true;
         }
     }
 
@@ -29,7 +31,6 @@ public class WaterDetectionHandler : MonoBehaviour
         if (Other.gameObject.layer == WaterLayer)
         {
             WaterContacts = Mathf.Max(0, WaterContacts - 1);
-            IsInWater = WaterContacts > 0;
         }
     }
 }
