@@ -109,10 +109,13 @@ public class ButtonHandler : MonoBehaviour
 
     void OnPress(bool IsDown)
     {
-        // Only the down edge triggers OnPress buttons; the release just clears the held state. No
-        // method in this class checks EventType.OnRelease.
+        // The down edge triggers OnPress buttons and the release triggers OnRelease buttons.
         IsPressDown = IsDown;
         if (ButtonEventType == EventType.OnPress && IsDown)
+        {
+            CallEvent();
+        }
+        else if (ButtonEventType == EventType.OnRelease && !IsDown)
         {
             CallEvent();
         }

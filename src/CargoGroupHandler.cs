@@ -70,7 +70,7 @@ public class CargoGroupHandler : MonoBehaviour
     public void SpawnFires()
     {
         //spawn the trailer
-        placeholderTrailersPrefabObj = Instantiate(placeholderTrailersPrefab, Vector3.zero, new Quaternion(0, 0, 0, 0), transform);
+        placeholderTrailersPrefabObj = Instantiate(placeholderTrailersPrefab, Vector3.zero, Quaternion.identity, transform);
         placeholderTrailersPrefabObj.transform.localPosition = Vector3.zero;
         TrafficLaneManager.Instance.AddMonitoredTransform(placeholderTrailersPrefabObj.transform);
 
@@ -184,9 +184,6 @@ public class CargoGroupHandler : MonoBehaviour
 
     public bool DespawnPlaceholder()
     {
-        // The trailer is removed from traffic monitoring even when the distance check below fails.
-        // It is not added back afterwards.
-        TrafficLaneManager.Instance.RemoveMonitoredTransform(placeholderTrailersPrefabObj.transform);
         placeholderPrefabs PlaceholderTrailerPrefab = placeholderTrailersPrefabObj.GetComponent<placeholderPrefabs>();
         // Delivery counts only when the trailer is within 7.5 m of the active vehicle's container.
         if(Vector3.Distance(PlaceholderTrailerPrefab.placeholderTrailers[trailerInUse].placeHolderObject.transform.position, VehicleManager.Instance.GetActiveVehicle().Container.transform.position) > 7.5f)
@@ -194,6 +191,8 @@ public class CargoGroupHandler : MonoBehaviour
             return false;
         }
 
+        // The trailer leaves traffic monitoring only once the distance check has passed.
+        TrafficLaneManager.Instance.RemoveMonitoredTransform(placeholderTrailersPrefabObj.transform);
         placeholderTrailersPrefabObj.gameObject.SetActive(false);
         activeBeacon = Instantiate(destinationBeacon, targetLocation.transform);
         activeBeacon.transform.localPosition = Vector3.zero;

@@ -504,17 +504,17 @@ public class CargoMissionManager : MonoBehaviour
 		IsMissionPrompted = true;
 
 		// Starting potentialJob equal to the last prompted id forces at least one random pick, and
-		// the loop also rejects the job that was just played; after 100 failed draws the prompt is
-		// abandoned with IsMissionPrompted left true.
+		// the loop also rejects the job that was just played; after 100 failed draws the last draw
+		// is offered.
 		int potentialJob = LastPromptedMissionId;
 		int retryCount = 99;
-		// With one or zero entries in FireGroups the condition can never clear, so the retry limit
-		// is what ends the loop.
+		// With one or zero entries in FireGroups, or with two once the job not played was declined,
+		// the condition can never clear, so the retry limit is what ends the loop.
 		while (LastPlayedMissionId == LastPromptedMissionId || potentialJob == LastPromptedMissionId)
 		{
 			if (retryCount < 0)
 			{
-				return;
+				break;
 			}
 			LastPromptedMissionId = UnityEngine.Random.Range(0, FireGroups.Count);
 			retryCount--;
@@ -614,7 +614,6 @@ public class CargoMissionManager : MonoBehaviour
 		TimeInMission = 0.0f;
 		HideTutorials();
 		
-		MissionFailsInRow = 0;
 		WasLastMissionDenied = false;
 
 		// LastPromptedMissionId must be a valid index into FireGroups here, which holds only after
@@ -665,7 +664,7 @@ public class CargoMissionManager : MonoBehaviour
 		{
 			IngameMessageManager.Instance.ShowMessage("任务失败了！\n" + Reason, 5.0f);
 		}
-		// Two failures in a row re-enable the tutorials; AcceptMission resets the streak.
+		// Two failures in a row re-enable the tutorials; MissionComplete resets the streak.
 		MissionFailsInRow++;
 		if(MissionFailsInRow >= 2)
 		{
@@ -699,6 +698,17 @@ public class CargoMissionManager : MonoBehaviour
 		JobState = 7;
 		missionStep = 3;
 
+		// If the job fails during unloading, the player is taken out of the forklift and the
+		// truck's control and physics are restored, mirroring the normal unload exit in Update,
+		// before the unlink and the drag below, so that they reach the truck.
+		if (inForklift)
+		{
+			inForklift = false;
+			VehicleManager.Instance.OnVehicleChanged(VehicleManager.Instance.PrevVehicleId, false);
+			VehicleManager.Instance.GetActiveVehicle().CarScript.SelfVehicleController.enabled = true;
+			VehicleManager.Instance.GetActiveVehicle().CarScript.SelfRigidbody.isKinematic = false;
+		}
+
 		// The trailer is unlinked only for timeout or lost cargo; these checks rely on the reason
 		// strings staying identical to those used by the callers.
 		if (Reason.Contains("你没时间了！") || Reason.Contains("你的货物都丢了！"))
@@ -716,16 +726,6 @@ public class CargoMissionManager : MonoBehaviour
 		VehicleManager.Instance.raiseLowerForkliftButton.SetActive(false);
 
 
-		// If the job fails during unloading, the player is taken out of the forklift and the
-		// truck's control and physics are restored, mirroring the normal unload exit in Update.
-		if (inForklift)
-		{
-			inForklift = false;
-			VehicleManager.Instance.OnVehicleChanged(VehicleManager.Instance.PrevVehicleId, false);
-			VehicleManager.Instance.GetActiveVehicle().CarScript.SelfVehicleController.enabled = true;
-			VehicleManager.Instance.GetActiveVehicle().CarScript.SelfRigidbody.isKinematic = false;
-		}
-
 	    VehicleManager.Instance.clearCargo();
 
     }
@@ -737,6 +737,7 @@ public class CargoMissionManager : MonoBehaviour
 		VehicleManager.Instance.raiseLowerForkliftButton.SetActive(false);
 
 		TotalJobsCompleted++;
+		MissionFailsInRow = 0;
 		
 		SaveDataManager.Instance.PlayerAnalytics.TotalJobsCompleted = TotalJobsCompleted;
 		SaveDataManager.Instance.SaveSingle(SaveDataManager.SaveDataTypes.SavedData_Analytics);

@@ -290,9 +290,10 @@ public class FireMissionManager : MonoBehaviour
         IsMissionPrompted = true;
 
         int NewId = LastPromptedMissionId;
-        // The new id must differ from both the previous prompt and the last played group, so the
-        // loop ends only when FireGroups holds an id outside those two.
-        while (LastPlayedMissionId == LastPromptedMissionId || NewId == LastPromptedMissionId)
+        int RetryCount = 99;
+        // The new id must differ from both the previous prompt and the last played group. When
+        // FireGroups holds no id outside those two, the last of 100 draws is offered.
+        while ((LastPlayedMissionId == LastPromptedMissionId || NewId == LastPromptedMissionId) && RetryCount-- >= 0)
             LastPromptedMissionId = Random.Range(0, FireGroups.Count);
 
         MissionPromptContainer.SetActive(true);
@@ -334,8 +335,6 @@ public class FireMissionManager : MonoBehaviour
         TimeInMission = 0f;
 
         HideTutorials();
-        // Accepting a job resets the run of failures that turns the tutorials back on.
-        MissionFailsInRow = 0;
 
         // PromptMission must have run first, since an id of -1 would throw here.
         ActiveFireGroup = FireGroups[LastPromptedMissionId];
@@ -375,7 +374,7 @@ public class FireMissionManager : MonoBehaviour
 
     /// <summary>
     /// Silent suppresses only the message; the counts and the save still happen. Two failures in a
-    /// row turn the tutorials back on.
+    /// row turn the tutorials back on; a completed job ends the run.
     /// </summary>
     public void MissionFailed(string Reason, bool Silent = false)
     {
@@ -399,6 +398,7 @@ public class FireMissionManager : MonoBehaviour
         IngameMessageManager.Instance.ShowMessage("工作完成了！\n所有的火都被扑灭了！");//Job complete! All fires are extinguished!
 
         TotalJobsCompleted++;
+        MissionFailsInRow = 0;
         SaveDataManager.Instance.PlayerAnalytics.TotalJobsCompleted = TotalJobsCompleted;
         SaveDataManager.Instance.SaveSingle(SaveDataManager.SaveDataTypes.SavedData_Analytics);
 

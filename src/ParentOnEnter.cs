@@ -26,6 +26,8 @@ public class ParentOnEnter : MonoBehaviour
 
     float timer = 1;
 
+    float stackTimer = 1;
+
     float startupTimer = 1.5f;
 
     private void Awake()
@@ -176,13 +178,13 @@ public class ParentOnEnter : MonoBehaviour
         {
             if (transform.parent.GetComponent<ParentOnEnter>())
             {
-                if (transform.parent.GetComponent<ParentOnEnter>().IsplaceholderTrailerParent)
+                if (transform.parent.GetComponent<ParentOnEnter>().IsplaceholderTrailerParent && !IsplaceholderTrailerParent)
                 {
-                    // This shares timer with the forceCargoObj countdown below, so both blocks
-                    // decrement and reset the same value.
-                    if (timer > 0)
+                    // An item parented here during startup is snapped and locked once, with a
+                    // timer of its own that the forceCargoObj countdown below does not reset.
+                    if (stackTimer > 0)
                     {
-                        timer -= Time.deltaTime;
+                        stackTimer -= Time.deltaTime;
                     }
                     else
                     {
@@ -196,12 +198,12 @@ public class ParentOnEnter : MonoBehaviour
                 }
                 else
                 {
-                    timer = 1;
+                    stackTimer = 1;
                 }
             }
             else
             {
-                timer = 1;
+                stackTimer = 1;
             }
         }
 
@@ -286,7 +288,7 @@ public class ParentOnEnter : MonoBehaviour
                     {
                         transform.localPosition = stackPos / transform.parent.localScale.x;
                         transform.localEulerAngles = new Vector3(0, 0, 0);
-                        addCargo();
+                        IsplaceholderTrailerParent = true;
                     }
                 }
             }

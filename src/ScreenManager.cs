@@ -44,11 +44,12 @@ public class ScreenManager : MonoBehaviour {
     public void HideScreen ( ScreenType RequestedScreen ) {
         if ( ScreenObj [ ( int ) RequestedScreen ].activeSelf ) {
             ScreenObj [ ( int ) RequestedScreen ].SetActive ( false );
-            // This drops the last entry whatever screen was hidden, and then needs at least one
-            // entry left. The screen now on top is logged again, which reapplies its banner
-            // setting.
-            ActiveScreens.RemoveAt ( ActiveScreens.Count - 1 );
-            LogScreen ( ActiveScreens [ ActiveScreens.Count - 1 ] );
+            // This drops the hidden screen's entry. The screen now on top, if any, is logged
+            // again, which reapplies its banner setting.
+            ActiveScreens.Remove ( RequestedScreen );
+            if ( ActiveScreens.Count > 0 ) {
+                LogScreen ( ActiveScreens [ ActiveScreens.Count - 1 ] );
+            }
         }
     }
 
@@ -78,9 +79,8 @@ public class ScreenManager : MonoBehaviour {
     }
 
     public bool IsScreenTopmost ( ScreenType RequestedScreen ) {
-        // This needs at least one active screen. GetTopmostScreen returns Unknown when the list is
-        // empty.
-        return RequestedScreen == ActiveScreens [ ActiveScreens.Count - 1 ];
+        // With no active screen, GetTopmostScreen gives Unknown.
+        return RequestedScreen == GetTopmostScreen ( );
     }
 
     public ScreenType GetTopmostScreen ( ) {

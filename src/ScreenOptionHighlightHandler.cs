@@ -62,6 +62,11 @@ public class ScreenOptionHighlightHandler : MonoBehaviour {
                 SelectedID = StartingSelection;
                 ChangeSelection ( );
             }
+            // ChangeSelection leaves no selection when its only button cannot be shown; it is
+            // tried again next frame.
+            if ( SelectedID < 0 ) {
+                return;
+            }
 
             if ( Buttons [ SelectedID ].IsTurnSensitivity ) {
                 float TurnSensitivity = InputManager.Instance.GetHorizontalTurn ( InputManager.MovementType.Both );

@@ -777,9 +777,9 @@ public class VehicleManager : MonoBehaviour
         }
         else
         {
-            // Outside step 0 the truck must be within 7.5 units of its trailer. This check reads
-            // TrailerContainer before the null check below.
-            if (Vector3.Distance(GetActiveVehicle().Container.transform.position, GetActiveVehicle().TrailerContainer.transform.position) > 7.5f)
+            // Outside step 0 the truck must be within 7.5 units of its trailer; a vehicle without
+            // a trailer container goes on to the null check below.
+            if (GetActiveVehicle().TrailerContainer != null && Vector3.Distance(GetActiveVehicle().Container.transform.position, GetActiveVehicle().TrailerContainer.transform.position) > 7.5f)
             {
                 Debug.Log("Distance Check 1 Failed");
                 return;
@@ -911,9 +911,8 @@ public class VehicleManager : MonoBehaviour
                 Debug.Log("Spawning Trailer");
                 spawnTrailer();
             }
+            IngameMessageManager.Instance.ShowMessage("拖车连接！", 2, 0.1f, true);
         }
-        // The attach message is shown even when the vehicle has no trailer container.
-        IngameMessageManager.Instance.ShowMessage("拖车连接！", 2, 0.1f, true);
     }
 
     public void RemoveTrailerItems(VehicleData Vehicle = null)

@@ -256,6 +256,19 @@ public class JobTests : GameTest
         Assert.Equal(Truck.TrailerContainer.transform, Vehicles.loadedCargo[0].transform.parent.parent);
         Hold("Accelerator", 2);
         Assert.Equal(TruckPosition.z - 1.9f, Truck.TrailerContainer.transform.position.z, 2);
+
+        // An item that came to rest on a locked one in its first 1.5 s is locked onto it after them.
+        var bottom = new GameObject("Bottom");
+        var top = new GameObject("Top");
+        bottom.transform.position = top.transform.position = new Vector3(0, 30, 0);
+        bottom.AddComponent<Rigidbody>().isKinematic = true;
+        top.AddComponent<Rigidbody>().useGravity = false;
+        bottom.AddComponent<ParentOnEnter>().IsplaceholderTrailerParent = true;
+        top.AddComponent<ParentOnEnter>();
+        top.transform.parent = bottom.transform;
+        Do("wait 3");
+        Assert.True(top.GetComponent<Rigidbody>().isKinematic);
+        Assert.Contains(top, Vehicles.loadedCargo);
     }
 
     [Fact]
@@ -434,6 +447,14 @@ public class JobTests : GameTest
         Do("axis left_analog_horizontal -1", "wait 0.5");
         Assert.Equal(0.25f, SensitivityBarHandler.Instance.Sensitivity, 2);
         Assert.Equal(0.25f, SensitivityBarHandler.Instance.ProgressBarInner.rightAnchor.relative, 2);
+
+        // On Android TV a menu whose only button is a texture not yet loaded keeps no selection.
+        Do("controller", "wait 0.1");
+        GameManager.Instance.IsAndroidTVBuild = true;
+        Shown<ScreenOptionHighlightHandler>(h => h.ScreenType == Screen.Pause).Buttons =
+            new System.Collections.Generic.List<ScreenButtons> { new ScreenButtons { IASTexture = new GameObject().AddComponent<UITexture>() } };
+        Do("controller Xbox Wireless Controller", "wait 0.1");
+        Assert.Empty(PlayerLoop.Exceptions);
     }
 
     [Fact]

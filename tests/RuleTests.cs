@@ -64,6 +64,10 @@ public class RuleTests : GameTest
         Assert.False(Missions.IsMissionPrompted);
         Do("wait 1.2");
         Assert.True(Missions.IsMissionPrompted);
+
+        // Declining the one job not just played still leaves a job to offer.
+        Do("click DeclineMission", "wait 70.2");
+        Assert.True(Missions.MissionPromptContainer.activeSelf);
     }
 
     [Fact]
@@ -99,6 +103,15 @@ public class RuleTests : GameTest
         Do("click RepairTrailer", "wait 0.1");
         Assert.Contains("Mission Failed, Reason: 你的货物都丢了！", Printed);
         Assert.Equal(2, SaveDataManager.Instance.PlayerAnalytics.TotalJobsFailed);
+
+        // Out of time in the forklift: the truck is back before its trailer is unlinked and held.
+        Do("click FlipVehicle", "wait 46", "click AcceptMission");
+        DriveToTrailer(Jobs.IndexOf(Missions.ActiveFireGroup));
+        Do("wait 0.2", "click ToggleForklift");
+        Do("wait " + (Missions.MissionTotalTime - Missions.TimeInMission + 0.1f).ToString(System.Globalization.CultureInfo.InvariantCulture));
+        Assert.False(Missions.IsInMission);
+        Assert.Equal(0, Vehicles.ActiveVehicleId);
+        Assert.NotEqual(1000, Vehicles.Vehicles[4].TrailerContainer.GetComponent<Rigidbody>().drag);
     }
 
     [Fact]
@@ -121,6 +134,10 @@ public class RuleTests : GameTest
     public void Screens_stack_and_hiding_the_top_one_returns_to_the_one_below()
     {
         var screens = ScreenManager.Instance;
+        screens.HideScreen(Screen.Menu);
+        Do("wait 0.1");
+        Assert.Equal(Screen.Unknown, Top);
+        screens.SetScreen(Screen.Menu);
         Drive();
         screens.SetScreen(Screen.Pause, false);
         Assert.Equal(Screen.Pause, Top);
@@ -130,6 +147,10 @@ public class RuleTests : GameTest
         Assert.True(screens.IsIngame());
         screens.HideScreen(Screen.Pause);
         Assert.True(screens.IsIngame());
+        screens.SetScreen(Screen.Pause, false);
+        screens.SetScreen(Screen.BikeSelect, false);
+        screens.HideScreen(Screen.Pause);
+        Assert.Equal(Screen.BikeSelect, Top);
         screens.AddScreenToActiveOrBringToFront(Screen.Menu);
         Assert.Equal(Screen.Menu, Top);
         screens.AddScreenToActiveOrBringToFront(Screen.Ingame);
