@@ -671,6 +671,18 @@ public class CargoMissionManager : MonoBehaviour
 			HasCompletedTutorial = false;
 		}
 		
+		// If the job fails during unloading, the player is taken out of the forklift and the
+		// truck's control and physics are restored, mirroring the normal unload exit in Update,
+		// before the link state is logged and the unlink and the drag below, so that they all
+		// reach the truck.
+		if (inForklift)
+		{
+			inForklift = false;
+			VehicleManager.Instance.OnVehicleChanged(VehicleManager.Instance.PrevVehicleId, false);
+			VehicleManager.Instance.GetActiveVehicle().CarScript.SelfVehicleController.enabled = true;
+			VehicleManager.Instance.GetActiveVehicle().CarScript.SelfRigidbody.isKinematic = false;
+		}
+
 		if(Silent == false)
 		{
 			bool IsConnected = false;
@@ -697,17 +709,6 @@ public class CargoMissionManager : MonoBehaviour
 
 		JobState = 7;
 		missionStep = 3;
-
-		// If the job fails during unloading, the player is taken out of the forklift and the
-		// truck's control and physics are restored, mirroring the normal unload exit in Update,
-		// before the unlink and the drag below, so that they reach the truck.
-		if (inForklift)
-		{
-			inForklift = false;
-			VehicleManager.Instance.OnVehicleChanged(VehicleManager.Instance.PrevVehicleId, false);
-			VehicleManager.Instance.GetActiveVehicle().CarScript.SelfVehicleController.enabled = true;
-			VehicleManager.Instance.GetActiveVehicle().CarScript.SelfRigidbody.isKinematic = false;
-		}
 
 		// The trailer is unlinked only for timeout or lost cargo; these checks rely on the reason
 		// strings staying identical to those used by the callers.
