@@ -174,7 +174,7 @@ public class CameraManager : MonoBehaviour
         }
 
         // The accumulator only advances while ingame, so the 60 second window pauses in menus.
-        TimeSinceLastCameraAnalyticsLog += Time.deltaTime / 1;
+        TimeSinceLastCameraAnalyticsLog += Time.deltaTime;
         if (TimeSinceLastCameraAnalyticsLog >= 60f)
         {
             TimeSinceLastCameraAnalyticsLog = 0f;
@@ -284,8 +284,8 @@ public class CameraManager : MonoBehaviour
     public void MoveHeightDelta(float Delta)
     {
         ManualHeightChange -= Delta * 180 * Time.deltaTime;
-        // The height offset is added to HighAdjust and clamped to -2..5. Negative input raises the
-        // camera, because the delta is subtracted.
+        // The height offset is added to HeightAdjust and clamped to -2..5. Negative input raises
+        // the camera, because the delta is subtracted.
         ManualHeightChange = Mathf.Clamp(ManualHeightChange, -2, 5);
         ManualControlTimer = WaitTimeForAutoControl;
     }
@@ -424,66 +424,66 @@ public class CameraManager : MonoBehaviour
             LastTargetAngle = Mathf.Atan2(LastVelocity.x, LastVelocity.z) * Mathf.Rad2Deg;
         }
 
-        bool IsVehicleTowingBroken = false;
+        bool IsTowingTrailer = false;
         if (ActiveVehicleData.TrailerControl != null && ActiveVehicleData.TrailerContainer.activeSelf)
         {
-            // Despite its name, this flag is true when an active trailer is NOT broken. It is what
-            // doubles the height and pushes the camera further back.
-            IsVehicleTowingBroken = !ActiveVehicleData.TrailerControl.IsTrailerBroken;
+            // True when an active trailer is not broken. It is what doubles the height and pushes
+            // the camera further back.
+            IsTowingTrailer = !ActiveVehicleData.TrailerControl.IsTrailerBroken;
         }
         float WantedHeight = target.position.y + targetOffset.y;
-        float HighAdjust = 0;
+        float HeightAdjust = 0;
         switch (CameraAngle)
         {
             case 0:
                 switch (VehicleManager.Instance.ActiveVehicleId)
                 {
                     case 0: 
-                        HighAdjust = 5f;
+                        HeightAdjust = 5f;
                         break;
                     case 1:
-                        HighAdjust = 5f;
+                        HeightAdjust = 5f;
                         break;
                     case 2:
-                        HighAdjust = 5;
+                        HeightAdjust = 5;
                         break;
                     case 3:
-                        HighAdjust = 5;
+                        HeightAdjust = 5;
                         break;
                     case 4:
-                        HighAdjust = 2.5f;
+                        HeightAdjust = 2.5f;
                         break;
                     case 5:
-                        HighAdjust = 5;
+                        HeightAdjust = 5;
                         break;
                     case 6:
-                        HighAdjust = 5;
+                        HeightAdjust = 5;
                         break;
                 }
-                if(IsVehicleTowingBroken)
+                if(IsTowingTrailer)
                 {
-                    HighAdjust *= 2;
+                    HeightAdjust *= 2;
                 }
                 break;
             case 2:
-                HighAdjust = 6.5f;
+                HeightAdjust = 6.5f;
                 break;
             case 3:
             case 4:
-                HighAdjust = 9;
+                HeightAdjust = 9;
                 break;
         }
-        HighAdjust += ManualHeightChange;
+        HeightAdjust += ManualHeightChange;
         
         if(CameraAngle == 0)
         {
             // The height adjustment eases only in angle 0, moving by about deltaTime of the gap
             // each frame. With DoLerp off it snaps to the new value.
-            HighAdjust = DoLerp ? Mathf.Lerp(LastWantedHeightAdjustment, HighAdjust, Time.deltaTime) : HighAdjust;
+            HeightAdjust = DoLerp ? Mathf.Lerp(LastWantedHeightAdjustment, HeightAdjust, Time.deltaTime) : HeightAdjust;
         }
-        LastWantedHeightAdjustment = HighAdjust;
+        LastWantedHeightAdjustment = HeightAdjust;
 
-        WantedHeight += HighAdjust;
+        WantedHeight += HeightAdjust;
         float WantedRotation = self.eulerAngles.y;
         // The manual angle offset applies only while the manual timer is still running. When it
         // expires, the camera swings back to the travel heading.
@@ -497,25 +497,25 @@ public class CameraManager : MonoBehaviour
         switch (VehicleManager.Instance.ActiveVehicleId)
         {
             case 0: //Police
-                BackwardOffsetAmount = IsVehicleTowingBroken ? 25 : 12;
+                BackwardOffsetAmount = IsTowingTrailer ? 25 : 12;
                 break;
             case 1: //FireTruck
-                BackwardOffsetAmount = IsVehicleTowingBroken ? 25 : 12;
+                BackwardOffsetAmount = IsTowingTrailer ? 25 : 12;
                 break;
             case 2: //Ambulance
-                BackwardOffsetAmount = IsVehicleTowingBroken ? 25 : 12;
+                BackwardOffsetAmount = IsTowingTrailer ? 25 : 12;
                 break;
             case 3: //Towtruck
-                BackwardOffsetAmount = IsVehicleTowingBroken ? 25 : 12;
+                BackwardOffsetAmount = IsTowingTrailer ? 25 : 12;
                 break;
             case 4: //BatterySwapper
-                BackwardOffsetAmount = IsVehicleTowingBroken ? 12.5f : 6;
+                BackwardOffsetAmount = IsTowingTrailer ? 12.5f : 6;
                 break;
             case 5: //K9
-                BackwardOffsetAmount = IsVehicleTowingBroken ? 25 : 12;
+                BackwardOffsetAmount = IsTowingTrailer ? 25 : 12;
                 break;
             case 6: //Rescue
-                BackwardOffsetAmount = IsVehicleTowingBroken ? 25 : 12;
+                BackwardOffsetAmount = IsTowingTrailer ? 25 : 12;
                 break;
         }
         BackwardOffsetAmount += ManualZoomChange;
@@ -636,12 +636,12 @@ public class CameraManager : MonoBehaviour
             CameraAngle = 0;
         }
 
-        bool IsVehicleTowingBroken = false;
+        bool IsTowingTrailer = false;
         // Unlike UpdateIngameCam, this ignores whether TrailerContainer is active. So the seeded
         // distances can assume a trailer that the live update does not.
         if (VehicleManager.Instance.GetActiveVehicle().TrailerControl != null)
         {
-            IsVehicleTowingBroken = !VehicleManager.Instance.GetActiveVehicle().TrailerControl.IsTrailerBroken;
+            IsTowingTrailer = !VehicleManager.Instance.GetActiveVehicle().TrailerControl.IsTrailerBroken;
         }
 
         switch (CurrentCameraMode)
@@ -652,8 +652,8 @@ public class CameraManager : MonoBehaviour
                     case 0: //normal
                         MainCamera.nearClipPlane = 0.1f;
                         UpdateFOV(false);
-                        LastFPDistance = IsVehicleTowingBroken ? 22 : 9;
-                        LastWantedHeightAdjustment = IsVehicleTowingBroken ? 11 : 5;
+                        LastFPDistance = IsTowingTrailer ? 22 : 9;
+                        LastWantedHeightAdjustment = IsTowingTrailer ? 11 : 5;
 
                         if (IsUserSet)
                         {
@@ -663,7 +663,7 @@ public class CameraManager : MonoBehaviour
                     case 1: //inside
                         MainCamera.nearClipPlane = 0.01f;
                         UpdateFOV(true);
-                        LastFPDistance = IsVehicleTowingBroken ? 28 : 9.5f;
+                        LastFPDistance = IsTowingTrailer ? 28 : 9.5f;
                         LastWantedHeightAdjustment = 0;
                         if (IsUserSet)
                         {
@@ -673,7 +673,7 @@ public class CameraManager : MonoBehaviour
                     case 2:  //hood
                         MainCamera.nearClipPlane = 0.1f;
                         UpdateFOV(false);
-                        LastFPDistance = IsVehicleTowingBroken ? 28 : 9.5f;
+                        LastFPDistance = IsTowingTrailer ? 28 : 9.5f;
                         LastWantedHeightAdjustment = 6.5f;
                         if (IsUserSet)
                         {
@@ -683,7 +683,7 @@ public class CameraManager : MonoBehaviour
                     case 3: //back
                         MainCamera.nearClipPlane = 0.1f;
                         UpdateFOV(false);
-                        LastFPDistance = IsVehicleTowingBroken ? 28 : 9;
+                        LastFPDistance = IsTowingTrailer ? 28 : 9;
                         LastWantedHeightAdjustment = 9;
                         if (IsUserSet)
                         {
