@@ -470,8 +470,8 @@ public class CargoMissionManager : MonoBehaviour
 	/// </summary>
 	private void TargetCalculations(out float TargetDistance, out float TargetDirection)
 	{
-		Transform CurrentVehixxcle = VehicleManager.Instance.GetActiveVehicle().Container.transform;
-		Vector3 VehiclePosition = CurrentVehixxcle.position;
+		Transform CurrentVehicle = VehicleManager.Instance.GetActiveVehicle().Container.transform;
+		Vector3 VehiclePosition = CurrentVehicle.position;
 		// Step 0 points at the trailer's link for pickup; any later step points at the delivery
 		// location.
 		Vector3 TargetVector = missionStep == 0 ? ActiveFireGroup.activeLink.position : ActiveFireGroup.targetLocation.transform.position;

@@ -38,9 +38,9 @@ public class FPSDisplay : MonoBehaviour
             myLogQueue.Enqueue(newString);
         }
         myLog = string.Empty;
-        foreach (string mylog in myLogQueue)
+        foreach (string queuedLog in myLogQueue)
         {
-            myLog += mylog;
+            myLog += queuedLog;
         }
     }
 

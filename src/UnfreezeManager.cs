@@ -27,17 +27,17 @@ public class UnfreezeManager : MonoBehaviour {
 
     public void HideAllPhysicalObjects()
     {
-        foreach(UnfreezeOnCollision Physix in UnfreezeRigidbodies)
+        foreach(UnfreezeOnCollision PhysicalObject in UnfreezeRigidbodies)
         {
-            Physix.Hide();
+            PhysicalObject.Hide();
         }
     }
 
     public void ShowAllPhysicalObjects()
     {
-        foreach (UnfreezeOnCollision Physix in UnfreezeRigidbodies)
+        foreach (UnfreezeOnCollision PhysicalObject in UnfreezeRigidbodies)
         {
-            Physix.Show();
+            PhysicalObject.Show();
         }
     }
 }

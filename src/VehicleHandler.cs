@@ -199,9 +199,9 @@ public class VehicleHandler : MonoBehaviour {
         
 
         // Keeps only the heading, setting pitch and roll to zero. Position is unchanged.
-        float ogYPos = GetFixedDegrees(transform.rotation.eulerAngles.y);
+        float heading = GetFixedDegrees(transform.rotation.eulerAngles.y);
 
-        transform.rotation = Quaternion.Euler(new Vector3(0f, ogYPos, 0f));
+        transform.rotation = Quaternion.Euler(new Vector3(0f, heading, 0f));
     }
 
     public void ResetVehicle()
