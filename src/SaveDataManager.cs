@@ -120,30 +120,30 @@ public class SaveDataManager : MonoBehaviour
 	#region Encryption Functions	 
 	public string EncryptData(object SessionData)
 	{
-		BinaryFormatter S = new BinaryFormatter();
+		BinaryFormatter Formatter = new BinaryFormatter();
 		MemoryStream toWriteTo = new MemoryStream();
 
 		try
 		{
-			S.Serialize(toWriteTo, SessionData);
-			string newManifest = string.Empty;
+			Formatter.Serialize(toWriteTo, SessionData);
+			string base64Data = string.Empty;
 			try
 			{
-				newManifest = System.Convert.ToBase64String(toWriteTo.GetBuffer());
+				base64Data = System.Convert.ToBase64String(toWriteTo.GetBuffer());
 			}
 			catch (System.FormatException f)
 			{
 				Debug.Log("Current inventory is corrupted! It was not possible to convert the inventory to Base64 format! " + f.Message);
 			}
-			if (!string.IsNullOrEmpty(newManifest))
+			if (!string.IsNullOrEmpty(base64Data))
 			{
-				int iterations = newManifest.Length >= IterationLimit ? Mathf.FloorToInt(newManifest.Length / IterationLimit) : 1;
-				int newLength = Mathf.CeilToInt(newManifest.Length / iterations);
+				int iterations = base64Data.Length >= IterationLimit ? Mathf.FloorToInt(base64Data.Length / IterationLimit) : 1;
+				int newLength = Mathf.CeilToInt(base64Data.Length / iterations);
 
-                StringBuilder temporaryBuilder = new StringBuilder(newManifest);
+                StringBuilder temporaryBuilder = new StringBuilder(base64Data);
                 for (int i = 0; i < newLength; i++)
                 {
-                    temporaryBuilder[i * iterations] = (char)(newManifest[i * iterations] ^ EncryptionKey[(i * iterations) % EncryptionKey.Length]);
+                    temporaryBuilder[i * iterations] = (char)(base64Data[i * iterations] ^ EncryptionKey[(i * iterations) % EncryptionKey.Length]);
                 }
                 string newData = temporaryBuilder.ToString();
                 return WWW.EscapeURL(newData);
@@ -168,23 +168,23 @@ public class SaveDataManager : MonoBehaviour
             temporaryBuilder[i * iterations] = (char)(LoadedRawData[i * iterations] ^ EncryptionKey[(i * iterations) % EncryptionKey.Length]);
         }
 
-        string newManifest = temporaryBuilder.ToString();
-        if (!string.IsNullOrEmpty(newManifest))
+        string base64Data = temporaryBuilder.ToString();
+        if (!string.IsNullOrEmpty(base64Data))
 		{
 			try
 			{
-				BinaryFormatter Q = new BinaryFormatter();
+				BinaryFormatter Formatter = new BinaryFormatter();
 				MemoryStream toReadFrom = null;
 				try
 				{
-					toReadFrom = new MemoryStream(System.Convert.FromBase64String(newManifest));
+					toReadFrom = new MemoryStream(System.Convert.FromBase64String(base64Data));
                 }
                 catch (System.FormatException p)
 				{
 					Debug.Log("Load data serialization failed! Reason: " + p.Message);
 					throw;
 				}
-				return Q.Deserialize(toReadFrom);
+				return Formatter.Deserialize(toReadFrom);
 			}
 			catch (SerializationException p)
 			{
