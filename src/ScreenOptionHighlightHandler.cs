@@ -112,11 +112,11 @@ public class ScreenOptionHighlightHandler : MonoBehaviour {
                     // over to the next one, wrapping to 0. The loop goes on, so a following empty
                     // button is passed over too.
                     if ( Buttons [ i ].ButtonSprite == null && Buttons [ i ].IASTexture != null && Buttons [ i ].IASTexture.mainTexture == null ) {
-                        int NullCheckCount = SelectedID;
+                        int SkippedID = SelectedID;
                         SelectedID = ( SelectedID + 1 ) <= Buttons.Count - 1 ? SelectedID + 1 : 0;
                         // The selection only wraps back to itself with a single button, so the
                         // highlight is cleared.
-                        if ( SelectedID == NullCheckCount ) {
+                        if ( SelectedID == SkippedID ) {
                             SelectedID = -1;
                             ChangeSelection ( );
                             IsSetup = false;
