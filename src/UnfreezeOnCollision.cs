@@ -9,7 +9,6 @@ public class UnfreezeOnCollision : MonoBehaviour {
 
 	void OnCollisionEnter(Collision Obj)
     {
-        Collider localCollider = GetComponent<Collider>();
         Rigidbody thisRigidbody = GetComponent<Rigidbody>();
         
 
