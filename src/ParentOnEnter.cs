@@ -192,7 +192,7 @@ public class ParentOnEnter : MonoBehaviour
                         // a parent scaled 2 becomes local (0,0.5,0), one world unit above the
                         // parent's origin.
                         transform.localPosition = stackPos / transform.parent.localScale.x;
-                        transform.localEulerAngles = new Vector3(0, 0, 0);
+                        transform.localEulerAngles = Vector3.zero;
                         addCargo();
                     }
                 }
@@ -218,7 +218,7 @@ public class ParentOnEnter : MonoBehaviour
             {
                 SetParent(forceCargoObj.transform, true);
                 transform.localPosition = stackPos / transform.parent.localScale.x;
-                transform.localEulerAngles = new Vector3(0, 0, 0);
+                transform.localEulerAngles = Vector3.zero;
                 forceCargoObj = null;
             }
         }
@@ -234,7 +234,7 @@ public class ParentOnEnter : MonoBehaviour
         {
             Debug.Log("pos under 10, resetting");
             transform.position = startingPosition;
-            transform.localEulerAngles = new Vector3(0, 0, 0);
+            transform.localEulerAngles = Vector3.zero;
             SelfRigidbody.velocity = Vector3.zero;
             SelfRigidbody.angularVelocity = Vector3.zero;
         }
@@ -287,7 +287,7 @@ public class ParentOnEnter : MonoBehaviour
                     if (startupTimer < 0)//so that they get position before addcargo, weird bug with item position otherwise after loading.
                     {
                         transform.localPosition = stackPos / transform.parent.localScale.x;
-                        transform.localEulerAngles = new Vector3(0, 0, 0);
+                        transform.localEulerAngles = Vector3.zero;
                         IsplaceholderTrailerParent = true;
                     }
                 }

@@ -263,7 +263,7 @@ public class VehicleManager : MonoBehaviour
                     // GetSpeed is in mph; the max speed is in m/s.
                     var maxSpeed = playVeh.CarScript.GetMaxSpeed() * 2.23694f;
 
-                    UpdateSpeedLabel(Mathf.Abs(speed).ToString("F0"));
+                    UpdateSpeedLabel(speed.ToString("F0"));
                     UpdateSpeedBar(speed, maxSpeed);
                 }
                 else
@@ -535,7 +535,6 @@ public class VehicleManager : MonoBehaviour
         // written under its own index.
         SaveDriveDistance();
         PrevVehicleId = ActiveVehicleId;
-        var PrevVehicle = PrevVehicleId;
 
         if (NewVehicleId >= 0 && Vehicles.Count > NewVehicleId)
         {
@@ -568,7 +567,7 @@ public class VehicleManager : MonoBehaviour
                     }
                     else
                     {
-                        SpawnForklift(NewVeh, OldVeh.Container.transform.position + (Vector3.up * 1) + (Vector3.left * 2.5f), OldVeh.Container.transform.rotation);
+                        SpawnForklift(NewVeh, OldVeh.Container.transform.position + Vector3.up + (Vector3.left * 2.5f), OldVeh.Container.transform.rotation);
                     }
                 }
             }
@@ -585,9 +584,9 @@ public class VehicleManager : MonoBehaviour
         forklift.toggleForklift(true);
 
 
-        // PrevVehicle is the id from before this switch; velocities are restored only when coming
-        // from ids above 4.
-        if (PrevVehicle >4)
+        // PrevVehicleId is the id from before this switch; velocities are restored only when
+        // coming from ids above 4.
+        if (PrevVehicleId >4)
         {
             RestoreLastPlayerVelocities();
         }
@@ -1017,7 +1016,7 @@ public class VehicleManager : MonoBehaviour
             }
 
 
-                joint.axis = new Vector3(0, 1, 0);
+                joint.axis = Vector3.up;
             // The connected anchor is auto-configured, so the trailer's current position, set just
             // before this, becomes the hitch point.
             joint.autoConfigureConnectedAnchor = true;
