@@ -193,7 +193,7 @@ public class CargoGroupHandler : MonoBehaviour
 
         // The trailer leaves traffic monitoring only once the distance check has passed.
         TrafficLaneManager.Instance.RemoveMonitoredTransform(placeholderTrailersPrefabObj.transform);
-        placeholderTrailersPrefabObj.gameObject.SetActive(false);
+        placeholderTrailersPrefabObj.SetActive(false);
         activeBeacon = Instantiate(destinationBeacon, targetLocation.transform);
         activeBeacon.transform.localPosition = Vector3.zero;
         // This quaternion is not normalised. Unity treats it as a 180 degree turn around the Z

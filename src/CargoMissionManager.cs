@@ -752,13 +752,13 @@ public class CargoMissionManager : MonoBehaviour
 		IngameMessageManager.Instance.ShowMessage("工作完成了！\n拖车成功交付！", 5.0f);
 
 		VehicleManager.Instance.clearCargo();
-        panl.gameObject.SetActive(true);
+        panl.SetActive(true);
         ADManager.Instance.ShowYS();
 
     }
     public void RemoGame()
     {
-        panl.gameObject.SetActive(false);
+        panl.SetActive(false);
     }
 	public void Cleanup()
 	{
