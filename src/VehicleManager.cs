@@ -48,6 +48,8 @@ public class VehicleManager : MonoBehaviour
 
     int LastSpeed = -1;
 
+    private const float MphPerMetrePerSecond = 2.23694f;
+
     public int PrevVehicleId;
 
     private void Awake()
@@ -261,7 +263,7 @@ public class VehicleManager : MonoBehaviour
                 if (GameManager.Instance.IsInVehicleMode)
                 {
                     // GetSpeed is in mph; the max speed is in m/s.
-                    var maxSpeed = playVeh.CarScript.GetMaxSpeed() * 2.23694f;
+                    var maxSpeed = playVeh.CarScript.GetMaxSpeed() * MphPerMetrePerSecond;
 
                     UpdateSpeedLabel(speed.ToString("F0"));
                     UpdateSpeedBar(speed, maxSpeed);
@@ -734,7 +736,7 @@ public class VehicleManager : MonoBehaviour
         if (vehicle.CarScript != null)
         {
             // m/s to mph
-            speed = vehicle.CarScript.GetSpeed() * 2.23694f;
+            speed = vehicle.CarScript.GetSpeed() * MphPerMetrePerSecond;
         }
 
         return speed;
